@@ -1,0 +1,11 @@
+namespace WebApplication5.Models
+{
+    public partial class comment_like
+    {
+        public int Id { get; set; }
+        public int FK_commentId { get; set; }
+        public string FK_username { get; set; }
+    
+        public virtual Comment Comment { get; set; }
+    }
+}
