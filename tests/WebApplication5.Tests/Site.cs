@@ -1,7 +1,9 @@
 using System;
 using System.Collections.Generic;
+using System.Linq;
 using System.Net;
 using System.Net.Http;
+using System.Text.Json;
 
 namespace WebApplication5.Tests
 {
@@ -25,6 +27,23 @@ namespace WebApplication5.Tests
             response.EnsureSuccessStatusCode();
             return response.Content.ReadAsStringAsync().Result;
         }
+
+        public static readonly byte[] Image = Convert.FromBase64String(
+            "iVBORw0KGgoAAAANSUhEUgAAAAEAAAABCAYAAAAfFcSJAAAADUlEQVR42mP8z8BQDwAEhQGAhKmMIQAAAABJRU5ErkJggg==");
+
+        // Posts Image with the caption through the layout's upload form; returns the post as getFresh lists it.
+        public JsonElement Upload(string caption)
+        {
+            var form = new MultipartFormDataContent();
+            form.Add(new StringContent(caption), "caption");
+            form.Add(new ByteArrayContent(Image), "uploadImage", "pic.png");
+            Http.PostAsync("/Default1/fun_uploadImage", form).Result.EnsureSuccessStatusCode();
+            return Fresh().Single(p => p.GetProperty("caption").GetString() == caption);
+        }
+
+        public JsonElement[] Json(string path) => JsonDocument.Parse(Get(path)).RootElement.EnumerateArray().ToArray();
+
+        public JsonElement[] Fresh() => Json("/Default1/getFresh?pageIndex=0&pageSize=100000");
 
         // Signs a new user up (password "pw", full name "First <name>") and logs them in.
         public static Site NewUser(out string name)
