@@ -105,3 +105,15 @@ document.querySelectorAll('.feed').forEach(function (feed) {
     feed.after(more);
     load();
 });
+
+// The post page: the user's own votes on the post come from Posts/isLike and isDislike.
+document.querySelectorAll('.post-vote').forEach(function (box) {
+    fetch(box.dataset.isUp).then(function (r) { return r.text(); }).then(function (n) { box.querySelector('.up').classList.toggle('on', n !== '0'); });
+    fetch(box.dataset.isDown).then(function (r) { return r.text(); }).then(function (n) { box.querySelector('.down').classList.toggle('on', n !== '0'); });
+});
+
+var commentForm = document.getElementById('comment');
+if (commentForm) commentForm.addEventListener('submit', function (e) {
+    e.preventDefault();
+    post('/Posts/addComment', { content: commentForm.content.value, postName: commentForm.postName.value }).then(function () { location.reload(); });
+});
