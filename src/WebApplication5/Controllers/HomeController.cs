@@ -10,7 +10,7 @@ namespace WebApplication5.Controllers
         userModelEntities db = new userModelEntities();
         public ActionResult Profile()
         {
-            return RedirectToAction("posts", "Home");
+            return RedirectToAction("posts", "Home", new { usr = Session["USER"] });
         }
         public ActionResult posts(string usr)
         {
