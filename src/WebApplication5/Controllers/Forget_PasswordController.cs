@@ -41,11 +41,8 @@ namespace WebApplication5.Controllers
             Message.IsBodyHtml = true;
             {
                 SmtpClient smtp = new SmtpClient();
-                smtp.Host = "smtp.gmail.com";
-                smtp.Port = 587;
                 smtp.UseDefaultCredentials = false;
                 smtp.Credentials = new System.Net.NetworkCredential("password-reset@mail.example", "SMTP_PASSWORD_PLACEHOLDER");
-                smtp.EnableSsl = true;
                 smtp.Send(Message);
                 WebApplication5.Models.Code new_code = new WebApplication5.Models.Code();
                 new_code.FK_username = username;

@@ -117,3 +117,14 @@ if (commentForm) commentForm.addEventListener('submit', function (e) {
     e.preventDefault();
     post('/Posts/addComment', { content: commentForm.content.value, postName: commentForm.postName.value }).then(function () { location.reload(); });
 });
+
+// The steps of a forgotten password: an answer of 0 is refused, anything else goes on to the next page.
+document.querySelectorAll('form.step').forEach(function (form) {
+    form.addEventListener('submit', function (e) {
+        e.preventDefault();
+        post(form.dataset.action, new FormData(form)).then(function (answer) {
+            if (answer === '0') form.querySelector('.msg').textContent = form.dataset.refused;
+            else location = form.dataset.next;
+        });
+    });
+});
