@@ -38,11 +38,11 @@ var user = document.body.dataset.user;
 function getJson(url) {
     return fetch(url).then(function (r) { return r.json(); });
 }
+function getText(url) {
+    return fetch(url).then(function (r) { return r.text(); });
+}
 function esc(s) {
     return String(s == null ? '' : s).replace(/[&<>"']/g, function (c) { return '&#' + c.charCodeAt(0) + ';'; });
-}
-function param(s) {
-    return encodeURIComponent(s);
 }
 
 // Up and down buttons: .vote holds the URLs that vote (data-up, data-down) and read the points (data-points).
@@ -57,22 +57,22 @@ document.addEventListener('click', function (e) {
     var button = e.target.closest('.vote button');
     if (!button) return;
     var box = button.parentNode, kind = button.classList.contains('up') ? 'up' : 'down';
-    fetch(box.dataset[kind]).then(function (r) { return r.text(); }).then(function (answer) {
+    getText(box.dataset[kind]).then(function (answer) {
         box.querySelector('.up').classList.toggle('on', kind === 'up' && answer !== '1');
         box.querySelector('.down').classList.toggle('on', kind === 'down' && answer !== '1');
-        return fetch(box.dataset.points).then(function (r) { return r.text(); });
+        return getText(box.dataset.points);
     }).then(function (points) { box.querySelector('.points').textContent = points; });
 });
 
 // A post as the feeds, the search and the profile pages show it; state is 1 for the user's up vote, -1 for a down vote.
 function renderPost(p, state) {
-    var name = param(p.postName);
+    var name = encodeURIComponent(p.postName);
     return '<article class="post" data-id="' + p.postId + '">' +
         '<a href="/Posts/view?name=' + name + '"><img src="/images/posts/' + name + '" alt="" /></a>' +
         '<p class="caption">' + esc(p.caption) + '</p>' +
-        '<p>by <a class="author" href="/Home/posts?usr=' + param(p.FK_username) + '">' + esc(p.FK_username) + '</a> &middot; ' +
-        voteBox('/Default1/upvote?userName=' + param(user) + '&postName=' + name,
-            '/Default1/downvote?userName=' + param(user) + '&postName=' + name,
+        '<p>by <a class="author" href="/Home/posts?usr=' + encodeURIComponent(p.FK_username) + '">' + esc(p.FK_username) + '</a> &middot; ' +
+        voteBox('/Default1/upvote?userName=' + encodeURIComponent(user) + '&postName=' + name,
+            '/Default1/downvote?userName=' + encodeURIComponent(user) + '&postName=' + name,
             '/Default1/pointchange?postId=' + p.postId, p.points, state) +
         ' &middot; <a href="/Posts/view?name=' + name + '">' + p.comments + ' comments</a></p></article>';
 }
@@ -108,8 +108,8 @@ document.querySelectorAll('.feed').forEach(function (feed) {
 
 // The post page: the user's own votes on the post come from Posts/isLike and isDislike.
 document.querySelectorAll('.post-vote').forEach(function (box) {
-    fetch(box.dataset.isUp).then(function (r) { return r.text(); }).then(function (n) { box.querySelector('.up').classList.toggle('on', n !== '0'); });
-    fetch(box.dataset.isDown).then(function (r) { return r.text(); }).then(function (n) { box.querySelector('.down').classList.toggle('on', n !== '0'); });
+    getText(box.dataset.isUp).then(function (n) { box.querySelector('.up').classList.toggle('on', n !== '0'); });
+    getText(box.dataset.isDown).then(function (n) { box.querySelector('.down').classList.toggle('on', n !== '0'); });
 });
 
 var commentForm = document.getElementById('comment');
