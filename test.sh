@@ -13,4 +13,4 @@ sed -i "s/port=\"2525\"/port=\"$SMTP_PORT\"/" "$SITE/Web.config"
 ./start.sh > "$SITE/start.log" 2>&1 &
 trap 'kill $!; sleep 1; rm -rf "$SITE"' EXIT
 for i in $(seq 120); do curl -sf -o /dev/null "http://127.0.0.1:$PORT/Default1/hot" && break; sleep 1; done
-SITE_URL=http://127.0.0.1:$PORT MAIL_LOG=$SITE/App_Data/mail.log dotnet test tests/WebApplication5.Tests
+SITE_URL=http://127.0.0.1:$PORT MAIL_LOG=$SITE/App_Data/mail.log DATABASE=$SITE/App_Data/userModel.db dotnet test tests/WebApplication5.Tests

@@ -20,6 +20,9 @@ namespace WebApplication5.Tests
             Assert.DoesNotContain("First " + name, other.Get("/Default1/hot"));
             Assert.Equal("1", other.Post("/Default1/login", "us", name, "pass", "pw"));
             Assert.Contains("First " + name, other.Get("/Default1/hot"));
+            var sqlite = System.Diagnostics.Process.Start(new System.Diagnostics.ProcessStartInfo("sqlite3",
+                new[] { System.Environment.GetEnvironmentVariable("DATABASE"), "select username from user where password = 'pw'" }) { RedirectStandardOutput = true });
+            Assert.DoesNotContain(name, sqlite.StandardOutput.ReadToEnd());
         }
 
         [Fact]

@@ -1,4 +1,6 @@
 using System.Linq;
+using System.Net;
+using System.Net.Http;
 
 namespace WebApplication5.Tests
 {
@@ -13,6 +15,9 @@ namespace WebApplication5.Tests
             Assert.Equal(0, post.GetProperty("points").GetInt32());
             var image = site.Http.GetByteArrayAsync("/images/posts/" + post.GetProperty("postName").GetString()).Result;
             Assert.Equal(Site.Image, image);
+            var script = new MultipartFormDataContent { { new StringContent("script " + name), "caption" }, { new ByteArrayContent(Site.Image), "uploadImage", "pic.aspx" } };
+            Assert.Equal(HttpStatusCode.BadRequest, site.Http.PostAsync("/Default1/fun_uploadImage", script).Result.StatusCode);
+            Assert.DoesNotContain(site.Fresh(), p => p.GetProperty("caption").GetString() == "script " + name);
         }
 
         [Fact]
@@ -21,7 +26,7 @@ namespace WebApplication5.Tests
             var site = Site.NewUser(out var name);
             var post = site.Upload("votes " + name);
             string postName = post.GetProperty("postName").GetString(), id = post.GetProperty("postId").ToString();
-            string vote(string kind) => site.Get($"/Default1/{kind}?userName={name}&postName={postName}");
+            string vote(string kind) => site.Get($"/Default1/{kind}?postName={postName}");
             Assert.Equal("0", vote("upvote"));
             Assert.Equal("1", site.Get("/Default1/pointchange?postId=" + id));
             Assert.Contains(site.Json("/Default1/getMatches"), l => l.GetProperty("FK_postName").GetString() == postName);
@@ -31,6 +36,10 @@ namespace WebApplication5.Tests
             Assert.Equal("2", vote("downvote"));
             Assert.Equal("-1", site.Get("/Default1/pointchange?postId=" + id));
             Assert.Empty(site.Json("/Default1/getMatches"));
+            Assert.Single(site.Json("/Default1/getUnlikes"));
+            var other = Site.NewUser(out _);
+            Assert.Equal("0", other.Get($"/Default1/upvote?userName={name}&postName={postName}"));
+            Assert.Single(other.Json("/Default1/getMatches"));
             Assert.Single(site.Json("/Default1/getUnlikes"));
         }
 
@@ -43,7 +52,7 @@ namespace WebApplication5.Tests
             for (int i = 1; i <= 5; i++)
             {
                 Assert.False(inHot());
-                site.Get($"/Default1/upvote?userName=voter{i}{name}&postName={postName}");
+                Site.NewUser(out _).Get($"/Default1/upvote?postName={postName}");
             }
             Assert.True(inHot());
             Assert.DoesNotContain(site.Fresh(), p => p.GetProperty("postName").GetString() == postName);

@@ -26,6 +26,7 @@ namespace WebApplication5.Tests
             var visitor = new Site();
             Assert.Equal("1", visitor.Post("/Forget_Password/send_email", "username", name));
             var code = MailedCode(name + "@mail.example");
+            Assert.Equal("0", new Site().Post("/Forget_Password/verify_code", "code", code));
             Assert.Equal(code, visitor.Post("/Forget_Password/verify_code", "code", code));
             visitor.Post("/Forget_Password/change_password", "new_pass", "reset");
             Assert.Equal("0", visitor.Post("/Default1/login", "us", name, "pass", "pw"));
@@ -39,6 +40,11 @@ namespace WebApplication5.Tests
             Assert.Equal("0", visitor.Post("/Forget_Password/send_email", "username", Site.NewName()));
             Assert.Equal("0", visitor.Post("/Forget_Password/verify_code", "code", "99999"));
             Assert.Contains("Forget_Password/send_email", visitor.Get("/Forget_Password/Change"));
+            Site.NewUser(out var name);
+            Assert.Equal("1", visitor.Post("/Forget_Password/send_email", "username", name));
+            var code = MailedCode(name + "@mail.example");
+            foreach (var wrong in new[] { "abc", "12", "13" }) Assert.Equal("0", visitor.Post("/Forget_Password/verify_code", "code", wrong));
+            Assert.Equal("0", visitor.Post("/Forget_Password/verify_code", "code", code));
         }
     }
 }

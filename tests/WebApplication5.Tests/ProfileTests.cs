@@ -1,16 +1,18 @@
 using System.Linq;
 using System.Net.Http;
+using System.Text.RegularExpressions;
 
 namespace WebApplication5.Tests
 {
     public class ProfileTests
     {
         // Posts the account form of Settings/account; returns the page it ends on.
-        static string SaveSettings(Site site, bool picture, params string[] fields)
+        static string SaveSettings(Site site, string picture, params string[] fields)
         {
-            var form = new MultipartFormDataContent();
+            var token = Regex.Match(site.Get("/Settings/account"), "__RequestVerificationToken\" type=\"hidden\" value=\"([^\"]+)").Groups[1].Value;
+            var form = new MultipartFormDataContent { { new StringContent(token), "__RequestVerificationToken" } };
             for (int i = 0; i < fields.Length; i += 2) form.Add(new StringContent(fields[i + 1]), fields[i]);
-            if (picture) form.Add(new ByteArrayContent(Site.Image), "imageBrowse", "me.png");
+            if (picture != null) form.Add(new ByteArrayContent(Site.Image), "imageBrowse", picture);
             var response = site.Http.PostAsync("/Settings/saveChanges", form).Result;
             response.EnsureSuccessStatusCode();
             return response.Content.ReadAsStringAsync().Result;
@@ -27,7 +29,7 @@ namespace WebApplication5.Tests
             var other = Site.NewUser(out var otherName);
             var liked = other.Upload("liked " + name).GetProperty("postName").GetString();
             var commented = other.Upload("commented " + name).GetProperty("postName").GetString();
-            site.Get($"/Default1/upvote?userName={name}&postName={liked}");
+            site.Get($"/Default1/upvote?postName={liked}");
             site.Post("/Posts/addComment", "content", "one", "postName", commented);
             site.Post("/Posts/addComment", "content", "two", "postName", commented);
 
@@ -42,11 +44,16 @@ namespace WebApplication5.Tests
         {
             var site = Site.NewUser(out var name);
             var postName = site.Upload("renamed " + name).GetProperty("postName").GetString();
+            site.Post("/Posts/addComment", "content", "mine", "postName", postName);
+            site.Get("/Posts/upvoteComment?comment_Id=" + Regex.Match(site.Get("/Posts/view?name=" + postName), @"comment_Id=(\d+)").Groups[1].Value);
             var newName = Site.NewName();
-            var page = SaveSettings(site, false, "fname", "Renamed", "lname", "Person", "username", newName, "password", "new");
+            var forged = new FormUrlEncodedContent(new[] { new System.Collections.Generic.KeyValuePair<string, string>("username", newName) });
+            Assert.False(site.Http.PostAsync("/Settings/saveChanges", forged).Result.IsSuccessStatusCode);
+            var page = SaveSettings(site, null, "fname", "Renamed", "lname", "Person", "username", newName, "password", "new");
             Assert.Contains("Renamed Person (" + newName + ")", page);
             Assert.Equal(new[] { postName }, Names(site, "/Home/getPosts?pageIndex=0&pageSize=10&usr_Name=" + newName));
             Assert.Empty(site.Json("/Home/getPosts?pageIndex=0&pageSize=10&usr_Name=" + name));
+            Assert.Single(site.Json("/Posts/getLikedComments?postName=" + postName));
             var again = new Site();
             Assert.Equal("0", again.Post("/Default1/login", "us", newName, "pass", "pw"));
             Assert.Equal("1", again.Post("/Default1/login", "us", newName, "pass", "new"));
@@ -56,10 +63,11 @@ namespace WebApplication5.Tests
         public void APictureBecomesTheAvatarUntilDeleted()
         {
             var site = Site.NewUser(out var name);
-            var page = SaveSettings(site, true);
+            Assert.Throws<HttpRequestException>(() => SaveSettings(site, "me.aspx"));
+            var page = SaveSettings(site, "me.png");
             var src = System.Text.RegularExpressions.Regex.Match(page, "class=\"avatar\" src=\"(/images/dp/[^\"]+)\"").Groups[1].Value;
             Assert.Equal(Site.Image, site.Http.GetByteArrayAsync(src).Result);
-            page = SaveSettings(site, false, "hid_del", "delete");
+            page = SaveSettings(site, null, "hid_del", "delete");
             Assert.DoesNotContain("class=\"avatar\"", page);
             Assert.Equal(System.Net.HttpStatusCode.NotFound, site.Http.GetAsync(src).Result.StatusCode);
         }

@@ -7,6 +7,7 @@ using WebApplication5.Models;
 using System.Data.Entity.Validation;
 using System.Data.Entity;
 using System.IO;
+using System.Web.Helpers;
 
 namespace WebApplication5.Controllers
 {
@@ -14,6 +15,7 @@ namespace WebApplication5.Controllers
     {
 
         private userModelEntities db = new userModelEntities();
+        public static readonly string[] imageExtensions = { ".jpg", ".jpeg", ".png", ".gif", ".bmp", ".webp" };
 
         public ActionResult Index()
         {
@@ -29,6 +31,7 @@ namespace WebApplication5.Controllers
         [HttpPost]
         public ActionResult signUp(user u)
         {
+            u.password = Crypto.HashPassword(u.password);
             db.users.Add(u);
             db.SaveChanges();
             return RedirectToAction("Index","Default1");
@@ -50,17 +53,17 @@ namespace WebApplication5.Controllers
         [HttpPost]
         public int login(string us, string pass)
         {
-            int c = db.users.Where(usr => usr.username.Equals(us) && usr.password.Equals(pass)).ToList().Count();
+            int c = db.users.Where(usr => usr.username.Equals(us)).ToList().Count(usr => Crypto.VerifyHashedPassword(usr.password, pass ?? ""));
 
             if(c != 0)
             {
-                string f = db.users.Where(c1 => c1.username.Equals(us) && c1.password.Equals(pass)).Select(c1 => c1.fname).Single();
-                string l = db.users.Where(c2 => c2.username.Equals(us) && c2.password.Equals(pass)).Select(c2 => c2.lname).Single();
+                string f = db.users.Where(c1 => c1.username.Equals(us)).Select(c1 => c1.fname).Single();
+                string l = db.users.Where(c2 => c2.username.Equals(us)).Select(c2 => c2.lname).Single();
                 Session["USER"] = us;
                 Session["FULL NAME"] = f + " "+ l;
 
 
-                string AVATAR = db.users.Where(c4 => c4.username.Equals(us) && c4.password.Equals(pass)).Select(c4 => c4.picture).SingleOrDefault();
+                string AVATAR = db.users.Where(c4 => c4.username.Equals(us)).Select(c4 => c4.picture).SingleOrDefault();
                 if(AVATAR != null)
                 {
                     Session["AVATAR"] = AVATAR;
@@ -84,6 +87,11 @@ namespace WebApplication5.Controllers
 
             var FileName = Path.GetFileNameWithoutExtension(postedImage.uploadImage.FileName);
             var MyExtension = Path.GetExtension(postedImage.uploadImage.FileName);
+            if (!imageExtensions.Contains(MyExtension.ToLower()))
+            {
+                Response.StatusCode = 400;
+                return Content("Only image files can be posted.");
+            }
             FileName = Session["USER"]+FileName+DateTime.Now.ToString("yymmssfff") + MyExtension;
 
             myimage.caption = postedImage.caption;
@@ -179,8 +187,9 @@ namespace WebApplication5.Controllers
             return View();
         }
 
-        public int upvote(String userName,String postName)
+        public int upvote(String postName)
         {
+            String userName = Session["USER"].ToString();
             var search = db.user_like.Where(c => c.FK_postName == postName && c.FK_username == userName).ToList();
             var cr = search.Count();
 
@@ -243,8 +252,9 @@ namespace WebApplication5.Controllers
 
         }
 
-        public int downvote(String userName,String postName)
+        public int downvote(String postName)
         {
+            String userName = Session["USER"].ToString();
             var search = db.user_dislike.Where(c => c.FK_postName == postName && c.FK_username == userName).ToList();
             var cr = search.Count();
 

@@ -7,6 +7,7 @@ using WebApplication5.Models;
 using System.Net;
 using System.Net.Mail;
 using System.Security.Cryptography;
+using System.Web.Helpers;
 
 namespace WebApplication5.Controllers
 {
@@ -47,17 +48,29 @@ namespace WebApplication5.Controllers
                 WebApplication5.Models.Code new_code = new WebApplication5.Models.Code();
                 new_code.FK_username = username;
                 new_code.cd = random;
+                db.Codes.RemoveRange(db.Codes.Where(c_ => c_.FK_username == username));//a new code replaces the old ones
                 db.Codes.Add(new_code);
                 db.SaveChanges();
+                Session["USR_CODE"] = username;//the code is checked for this user only, in this session
+                Session["CODE_TRIES"] = 0;
                 return 1;
             }
         }
         public int verify_code(string code)
         {
-            int cd = int.Parse(code);
-            var x = db.Codes.Where(c => c.cd == cd).SingleOrDefault();
+            int cd;
+            int.TryParse(code, out cd);
+            var u = Session["USR_CODE"] as string;
+            var x = db.Codes.Where(c => c.cd == cd && c.FK_username == u).FirstOrDefault();
             if(x==null)
             {
+                var tries = (int)(Session["CODE_TRIES"] ?? 0) + 1;
+                Session["CODE_TRIES"] = tries;
+                if (tries >= 3)//three wrong codes void the mailed one
+                {
+                    db.Codes.RemoveRange(db.Codes.Where(c => c.FK_username == u));
+                    db.SaveChanges();
+                }
                 return 0;
             }
             Session["USR_CHNG"] = x.FK_username.ToString();
@@ -97,7 +110,7 @@ namespace WebApplication5.Controllers
                     db.Codes.Remove(del);
                 }
                 var usr = db.users.Where(c => c.username == u).Single();
-                usr.password = new_pass;
+                usr.password = Crypto.HashPassword(new_pass);
                 db.SaveChanges();
                 Session["USR_CHNG"] = null;
             }

@@ -5,6 +5,7 @@ using System.Web;
 using System.Web.Mvc;
 using WebApplication5.Models;
 using System.IO;
+using System.Web.Helpers;
 
 namespace WebApplication5.Controllers
 {
@@ -24,6 +25,7 @@ namespace WebApplication5.Controllers
         }
 
         [HttpPost]
+        [ValidateAntiForgeryToken]
         public ActionResult saveChanges(WebApplication5.Models.userDataViewModel new_Model)
         {
             var temp = Session["USER"].ToString();
@@ -38,6 +40,11 @@ namespace WebApplication5.Controllers
             {
                 string filename = Path.GetFileNameWithoutExtension(new_Model.imageBrowse.FileName);//get file name
                 string extension = Path.GetExtension(new_Model.imageBrowse.FileName);//get extension
+                if (!Default1Controller.imageExtensions.Contains(extension.ToLower()))
+                {
+                    Response.StatusCode = 400;
+                    return Content("A profile picture must be an image file.");
+                }
                 filename = Session["USER"] + filename + DateTime.Now.ToString("yymmssfff") + extension;
                 user.picture = "/images/dp/" + filename;//store the picture path in DB
                 Session["AVATAR"] = user.picture;
@@ -80,7 +87,7 @@ namespace WebApplication5.Controllers
             }
             if (new_Model.password != null && new_Model.password != user.password)
             {
-                user.password = new_Model.password;
+                user.password = Crypto.HashPassword(new_Model.password);
             }
             //only update username if it is not equal the previous username
             if (new_Model.username != null && new_Model.username != user.username)
@@ -99,6 +106,9 @@ namespace WebApplication5.Controllers
             var post = db.Posts.Where(c => c.FK_username == usr).ToList();
             var ulike = db.user_like.Where(c => c.FK_username == usr).ToList();
             var udislike = db.user_dislike.Where(c => c.FK_username == usr).ToList();
+            var clike = db.comment_like.Where(c => c.FK_username == usr).ToList();
+            var cdislike = db.comment_dislike.Where(c => c.FK_username == usr).ToList();
+            var codes = db.Codes.Where(c => c.FK_username == usr).ToList();
             //update comment usernames
             for (int i = 0; i < comment.Count();i++) 
             {
@@ -118,6 +128,20 @@ namespace WebApplication5.Controllers
             for (int i = 0; i < udislike.Count(); i++)
             {
                 udislike[i].FK_username = n_usr;
+            }
+            //update comment like and dislike usernames
+            for (int i = 0; i < clike.Count(); i++)
+            {
+                clike[i].FK_username = n_usr;
+            }
+            for (int i = 0; i < cdislike.Count(); i++)
+            {
+                cdislike[i].FK_username = n_usr;
+            }
+            //update password reset code usernames
+            for (int i = 0; i < codes.Count(); i++)
+            {
+                codes[i].FK_username = n_usr;
             }
         }
         public void deletePicture()

@@ -71,8 +71,7 @@ function renderPost(p, state) {
         '<a href="/Posts/view?name=' + name + '"><img src="/images/posts/' + name + '" alt="" /></a>' +
         '<p class="caption">' + esc(p.caption) + '</p>' +
         '<p>by <a class="author" href="/Home/posts?usr=' + encodeURIComponent(p.FK_username) + '">' + esc(p.FK_username) + '</a> &middot; ' +
-        voteBox('/Default1/upvote?userName=' + encodeURIComponent(user) + '&postName=' + name,
-            '/Default1/downvote?userName=' + encodeURIComponent(user) + '&postName=' + name,
+        voteBox('/Default1/upvote?postName=' + name, '/Default1/downvote?postName=' + name,
             '/Default1/pointchange?postId=' + p.postId, p.points, state) +
         ' &middot; <a href="/Posts/view?name=' + name + '">' + p.comments + ' comments</a></p></article>';
 }
