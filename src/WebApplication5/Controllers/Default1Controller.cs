@@ -165,8 +165,6 @@ namespace WebApplication5.Controllers
         public ActionResult getHot(int pageIndex, int pageSize)
         {
 
-            postViewModel p = new postViewModel();
-
             db.Configuration.ProxyCreationEnabled = false;
             var databaseJson = db.Posts.OrderByDescending(c=>c.points).Where(c=>c.points>=5).Skip(pageIndex*pageSize).Take(pageSize);
             return Json(databaseJson.ToList(), JsonRequestBehavior.AllowGet);
@@ -174,8 +172,6 @@ namespace WebApplication5.Controllers
 
         public ActionResult getFresh(int pageIndex, int pageSize)
         {
-
-            var p = new postViewModel();
 
             db.Configuration.ProxyCreationEnabled = false;
             var databaseJson = db.Posts.OrderBy(c => c.points).Where(c=>c.points<5).Skip(pageIndex * pageSize).Take(pageSize);
@@ -193,7 +189,7 @@ namespace WebApplication5.Controllers
             var search = db.user_like.Where(c => c.FK_postName == postName && c.FK_username == userName).ToList();
             var cr = search.Count();
 
-            var user = db.Posts.Where(c => c.postName == postName).Single();
+            var post = db.Posts.Where(c => c.postName == postName).Single();
 
 
             if (cr != 0)
@@ -202,7 +198,7 @@ namespace WebApplication5.Controllers
                 var pr = db.user_like.Where(c => c.FK_postName == postName && c.FK_username == userName).Single();
                 db.user_like.Remove(pr);
 
-                user.points-=1;
+                post.points-=1;
 
                 db.SaveChanges();
                 return 1; //liked before ---remove 
@@ -213,7 +209,7 @@ namespace WebApplication5.Controllers
                 ul.FK_username = userName;
                 ul.FK_postName = postName;
 
-                user.points+=1;
+                post.points+=1;
 
                 db.user_like.Add(ul);
 
@@ -224,7 +220,7 @@ namespace WebApplication5.Controllers
                     var pr = db.user_dislike.Where(c => c.FK_postName == postName && c.FK_username == userName).Single();
                     db.user_dislike.Remove(pr);
 
-                    user.points+=1;
+                    post.points+=1;
 
                     db.SaveChanges();
                     return 2;
@@ -258,7 +254,7 @@ namespace WebApplication5.Controllers
             var search = db.user_dislike.Where(c => c.FK_postName == postName && c.FK_username == userName).ToList();
             var cr = search.Count();
 
-            var user = db.Posts.Where(c => c.postName == postName).Single();
+            var post = db.Posts.Where(c => c.postName == postName).Single();
 
             if (cr != 0)
             {
@@ -266,7 +262,7 @@ namespace WebApplication5.Controllers
                 var pr = db.user_dislike.Where(c => c.FK_postName == postName && c.FK_username == userName).Single();
                 db.user_dislike.Remove(pr);
 
-                user.points+=1;
+                post.points+=1;
 
                 db.SaveChanges();
                 return 1; //disliked before ---remove 
@@ -281,7 +277,7 @@ namespace WebApplication5.Controllers
                 ul.FK_username = userName;
                 ul.FK_postName = postName;
 
-                user.points-=1;
+                post.points-=1;
 
                 db.user_dislike.Add(ul);
                 if (cr2 != 0)
@@ -290,7 +286,7 @@ namespace WebApplication5.Controllers
                     db.user_like.Remove(pr);
 
 
-                    user.points-=1;
+                    post.points-=1;
 
                     db.SaveChanges();
                     return 2;
