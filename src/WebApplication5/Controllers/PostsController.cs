@@ -49,7 +49,7 @@ namespace WebApplication5.Controllers
                 join d in db.Comments on c.FK_commentId equals d.Id
                 where c.FK_username == usr && d.FK_postName == postName
                 select c).ToList();
-           return Json(selectlist.ToList(), JsonRequestBehavior.AllowGet);
+           return Json(selectlist, JsonRequestBehavior.AllowGet);
         }
           public ActionResult getdisLikedComments(string postName)
         {
@@ -61,7 +61,7 @@ namespace WebApplication5.Controllers
                 join d in db.Comments on c.FK_commentId equals d.Id
                 where c.FK_username == usr && d.FK_postName == postName
                 select c).ToList();
-            return Json(selectlist.ToList(), JsonRequestBehavior.AllowGet);
+            return Json(selectlist, JsonRequestBehavior.AllowGet);
         }
         public void addComment(String content, String postName) {
             Comment comment;
@@ -201,11 +201,11 @@ namespace WebApplication5.Controllers
                        select c).Count();
                 if (cal != 0)
                 {
-                    comment_like comment_disLike = (from c in db.comment_like
+                    comment_like comment_Like = (from c in db.comment_like
                                                     where c.FK_commentId == commentId && c.FK_username == usr
                                                     select c).Single();
                         
-                        db.comment_like.Remove(comment_disLike);
+                        db.comment_like.Remove(comment_Like);
                         postComment.points = postComment.points - 1;
                         db.SaveChanges();
                         return 2;
