@@ -71,7 +71,6 @@ namespace WebApplication5.Controllers
             var x3 = x2.Where(c => c.u.FK_username == user_Name);
             IQueryable<Post> posts = x3.Select(c => c.c).Skip(pageIndex * pageSize).Take(pageSize);
             var posts2 = posts.GroupBy(c => c.postId).ToList();
-            posts.ToList();
             return Json(posts2, JsonRequestBehavior.AllowGet);
         }
 
