@@ -31,21 +31,20 @@ namespace WebApplication5.Controllers
             {
                 return 0;
             }
-            var fromAddress=c.email.ToString();
+            var toAddress=c.email;
             var random = GenerateRandomNo();
             var Message=new MailMessage();
-            Message.To.Add(fromAddress);
+            Message.To.Add(toAddress);
             Message.From = new MailAddress("password-reset@mail.example");
             Message.Subject = "FORGOT PASSWORD";
-            string randomnoss = random.ToString();
-            Message.Body =randomnoss;
+            Message.Body =random.ToString();
             Message.IsBodyHtml = true;
             {
                 SmtpClient smtp = new SmtpClient();
                 smtp.UseDefaultCredentials = false;
                 smtp.Credentials = new System.Net.NetworkCredential("password-reset@mail.example", "SMTP_PASSWORD_PLACEHOLDER");
                 smtp.Send(Message);
-                WebApplication5.Models.Code new_code = new WebApplication5.Models.Code();
+                Code new_code = new Code();
                 new_code.FK_username = username;
                 new_code.cd = random;
                 db.Codes.RemoveRange(db.Codes.Where(c_ => c_.FK_username == username));//a new code replaces the old ones
