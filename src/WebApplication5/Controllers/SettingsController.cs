@@ -18,8 +18,8 @@ namespace WebApplication5.Controllers
             if (Session["USER"] != null)
             {
                 var temp = Session["USER"].ToString();
-                var use = db.users.Where(c => c.username.Equals(temp)).Select(c => c).Single();
-                return View(use);
+                var user = db.users.Where(c => c.username.Equals(temp)).Select(c => c).Single();
+                return View(user);
             }
             return RedirectToAction("Index", "Default1");
         }
